@@ -97,15 +97,20 @@ namespace TripRecorder
 
             int iTripInc = 1;
 
-            // The new storage number is one past that of the trip at virtual position index; with
-            // no trips, numbering starts at 1.
-            if (index > 0)
+            // An edit keeps the trip's own storage number, that of virtual number index + 1. A new
+            // trip's number is one past that of the trip at virtual position index; with no trips,
+            // numbering starts at 1.
+            if (iCount == 0)
+            {
+                iTripInc = GetActualTripIndex(index + 1);
+            }
+            else if (index > 0)
             {
                 iTripInc = GetActualTripIndex(index) + 1;
             }
 
             // Maps virtual number index + 1 to the storage number; for an edit index is the
-            // zero-based position, so the same slot is written again.
+            // zero-based position, so the same slot is written again with the same number.
             SetActualTripIndex(index + 1, iTripInc);
             IsolatedStorageSettings.ApplicationSettings["TripName" + iTripInc.ToString()] = this.TripName.Text;
             IsolatedStorageSettings.ApplicationSettings["TripItinerary" + iTripInc.ToString()] = this.StartEdit.Text;
