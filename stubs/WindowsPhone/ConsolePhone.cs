@@ -83,7 +83,7 @@ namespace Microsoft.Phone.Shell
                     Do(() =>
                     {
                         if (element is TextBox)
-                            element.RaiseFocus(true);
+                            element.RaiseGotFocus();
                         element.RaiseTap();
                     });
                     break;

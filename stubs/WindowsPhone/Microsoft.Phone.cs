@@ -21,7 +21,6 @@ namespace Microsoft.Phone.Controls
     public enum SupportedPageOrientation
     {
         Portrait,
-        Landscape,
         PortraitOrLandscape
     }
 
@@ -121,7 +120,6 @@ namespace Microsoft.Phone.Shell
 {
     public enum IdleDetectionMode
     {
-        Enabled,
         Disabled
     }
 
@@ -197,7 +195,6 @@ namespace Microsoft.Phone.Tasks
 {
     public enum TaskResult
     {
-        None,
         OK,
         Cancel
     }

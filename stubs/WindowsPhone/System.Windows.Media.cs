@@ -47,8 +47,7 @@ namespace System.Windows.Media.Imaging
 {
     public enum BitmapCreateOptions
     {
-        None,
-        DelayCreation
+        None
     }
 
     public class BitmapSource : ImageSource

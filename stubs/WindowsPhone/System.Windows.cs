@@ -67,8 +67,8 @@ namespace System.Windows
             Y = y;
         }
 
-        public double X { get; set; }
-        public double Y { get; set; }
+        public double X { get; }
+        public double Y { get; }
     }
 
     /// <summary>
@@ -141,9 +141,9 @@ namespace System.Windows
                 child.RaiseLoaded();
         }
 
-        internal void RaiseFocus(bool got)
+        internal void RaiseGotFocus()
         {
-            (got ? GotFocus : LostFocus)?.Invoke(this, new RoutedEventArgs());
+            GotFocus?.Invoke(this, new RoutedEventArgs());
         }
 
         internal void RaiseTap()
@@ -167,7 +167,6 @@ namespace System.Windows
 
     public enum MessageBoxResult
     {
-        None,
         OK,
         Cancel
     }
