@@ -54,10 +54,14 @@ namespace TripRecorder
             // trips.
             App.ViewModel.LoadData();
 
-            // The empty-list tip is hidden once any trip exists.
+            // The empty-list tip is hidden once any trip exists, and shown again when none is left.
             if (MainListBox.Items.Count > 0)
             {
                 Tip.Visibility = Visibility.Collapsed;
+            }
+            else
+            {
+                Tip.Visibility = Visibility.Visible;
             }
 
             base.OnNavigatedTo(e);

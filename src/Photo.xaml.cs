@@ -25,6 +25,11 @@ namespace TripRecorder
         /// the RealPicIndex keys.
         /// </summary>
         int iValue = 1;
+        /// <summary>
+        /// True until the first visit: only a new page takes the photo from RemoveBackEntry, and a
+        /// page that is returned to keeps the photo it shows.
+        /// </summary>
+        bool bNewInstance = true;
 
         public Photo()
         {
@@ -69,7 +74,7 @@ namespace TripRecorder
             }
             else
             {
-                if (NavigationContext.QueryString.TryGetValue("RemoveBackEntry", out val))
+                if (bNewInstance && NavigationContext.QueryString.TryGetValue("RemoveBackEntry", out val))
                 {
                     
                     string[] sRecord = val.Split(',');
@@ -85,7 +90,7 @@ namespace TripRecorder
                 
             }
 
-            
+            bNewInstance = false;
             LoadPic();
 
             base.OnNavigatedTo(e);
