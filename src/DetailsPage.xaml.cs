@@ -246,7 +246,7 @@ namespace TripRecorder
                         writeableBitmap.SaveJpeg(imageStream, writeableBitmap.PixelWidth, writeableBitmap.PixelHeight, 0, 100);
 
                         IsolatedStorageSettings.ApplicationSettings["Trip" + GetActualTripIndex(index + 1).ToString() + ".PicAspect" + iPicIndex.ToString()] =
-                            (double)writeableBitmap.PixelWidth / ((double)writeableBitmap.PixelHeight * 1d);
+                            (double)writeableBitmap.PixelWidth / writeableBitmap.PixelHeight;
 
                         IsolatedStorageSettings.ApplicationSettings["Trip" + GetActualTripIndex(index + 1).ToString() + ".PicTag" + iPicIndex.ToString()] = "Photo not tagged!";
                     }

@@ -62,8 +62,7 @@ namespace TripRecorder
 
         private int GetActualTripIndex(int iVirtualIndex)
         {
-            int iActualIndex = (int)IsolatedStorageSettings.ApplicationSettings["Trip" + iVirtualIndex.ToString() + ".RealTripIndex"];
-            return iActualIndex;
+            return (int)IsolatedStorageSettings.ApplicationSettings["Trip" + iVirtualIndex.ToString() + ".RealTripIndex"];
         }
 
         private void PhoneApplicationPage_Loaded(object sender, RoutedEventArgs e)

@@ -155,7 +155,7 @@ namespace TripRecorder
                         {
                             WriteableBitmap wb = new WriteableBitmap((int)(800*dPanH), 800);
                             wb.LoadJpeg(fs);
-                            PhotoBox.Source = wb as ImageSource;
+                            PhotoBox.Source = wb;
 
 
                         }

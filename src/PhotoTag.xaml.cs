@@ -30,9 +30,8 @@ namespace TripRecorder
             IsolatedStorageSettings.ApplicationSettings.Save();
             if (NavigationContext.QueryString.TryGetValue("selectedItem", out selectedIndex))
             {
-                string str = selectedIndex;
                 char[] splitter = { ','};
-                string[] strArray = str.Split(splitter);
+                string[] strArray = selectedIndex.Split(splitter);
 
                 // Expects "trip,pic"; a value without a comma throws on strArray[1], and
                 // Convert.ToInt16 limits each part to the Int16 range.
@@ -68,8 +67,7 @@ namespace TripRecorder
         /// </summary>
         private int GetActualPicIndex(int iVirtualIndex)
         {
-            int iActualIndex = (int)IsolatedStorageSettings.ApplicationSettings["Trip" + GetActualTripIndex(index + 1).ToString() + ".RealPicIndex" + iVirtualIndex.ToString()];
-            return iActualIndex;
+            return (int)IsolatedStorageSettings.ApplicationSettings["Trip" + GetActualTripIndex(index + 1).ToString() + ".RealPicIndex" + iVirtualIndex.ToString()];
         }
 
         private void ApplicationTitle_Loaded(object sender, RoutedEventArgs e)
@@ -83,8 +81,7 @@ namespace TripRecorder
         /// </summary>
         private int GetActualTripIndex(int iVirtualIndex)
         {
-            int iActualIndex = (int)IsolatedStorageSettings.ApplicationSettings["Trip" + iVirtualIndex.ToString() + ".RealTripIndex"];
-            return iActualIndex;
+            return (int)IsolatedStorageSettings.ApplicationSettings["Trip" + iVirtualIndex.ToString() + ".RealTripIndex"];
         }
     }
 }
