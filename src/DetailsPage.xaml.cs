@@ -43,21 +43,21 @@ namespace TripRecorder
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
 
-            string iSelectedIndex = "";
+            string selectedIndex = "";
             if ((bool)IsolatedStorageSettings.ApplicationSettings["Navigation Incomplete"])
             {
-                if (NavigationContext.QueryString.TryGetValue("FromItinerary", out iSelectedIndex))
+                if (NavigationContext.QueryString.TryGetValue("FromItinerary", out selectedIndex))
                 {
                     // The "FromItinerary" value is "tripIndex,isNew". For example, "2,0" selects
                     // list item 2 and marks the trip as not new.
-                    string[] iTripInfo = iSelectedIndex.Split(new char[] { ',' });
-                    index = Convert.ToInt16(iTripInfo[0]);
+                    string[] sTripInfo = selectedIndex.Split(new char[] { ',' });
+                    index = Convert.ToInt16(sTripInfo[0]);
                     // The page that opened the itinerary is removed. When isNew is 0, one more
                     // entry is removed as well, so the stack depth this trims depends on which
                     // path reached the itinerary.
                     NavigationService.RemoveBackEntry();
 
-                    int isNew = Convert.ToInt16(iTripInfo[1]);
+                    int isNew = Convert.ToInt16(sTripInfo[1]);
                     if (isNew == 0)
                         NavigationService.RemoveBackEntry();
 
@@ -67,19 +67,19 @@ namespace TripRecorder
                     App.ViewModel.LoadData();
                     DataContext = App.ViewModel.Items[index];
                 }
-                else if (NavigationContext.QueryString.TryGetValue("RemoveBackEntry", out iSelectedIndex))
+                else if (NavigationContext.QueryString.TryGetValue("RemoveBackEntry", out selectedIndex))
                 {
                     // Two entries are removed, the two pages this navigation passed through, so
                     // Back leads straight past them.
                     NavigationService.RemoveBackEntry();
                     NavigationService.RemoveBackEntry();
 
-                    index = int.Parse(iSelectedIndex);
+                    index = int.Parse(selectedIndex);
                     DataContext = App.ViewModel.Items[index];
                 }
-                else if (NavigationContext.QueryString.TryGetValue("selectedItem", out iSelectedIndex))
+                else if (NavigationContext.QueryString.TryGetValue("selectedItem", out selectedIndex))
                 {
-                    index = int.Parse(iSelectedIndex);
+                    index = int.Parse(selectedIndex);
                     DataContext = App.ViewModel.Items[index];
                 }
 
@@ -90,21 +90,21 @@ namespace TripRecorder
             }
             else
             {
-                if (NavigationContext.QueryString.TryGetValue("FromItinerary", out iSelectedIndex))
+                if (NavigationContext.QueryString.TryGetValue("FromItinerary", out selectedIndex))
                 {
-                    string[] iTripInfo = iSelectedIndex.Split(new char[] { ',' });
-                    index = Convert.ToInt16(iTripInfo[0]);
+                    string[] sTripInfo = selectedIndex.Split(new char[] { ',' });
+                    index = Convert.ToInt16(sTripInfo[0]);
                     App.ViewModel.LoadData();
                     DataContext = App.ViewModel.Items[index];
                 }
-                else if (NavigationContext.QueryString.TryGetValue("RemoveBackEntry", out iSelectedIndex))
+                else if (NavigationContext.QueryString.TryGetValue("RemoveBackEntry", out selectedIndex))
                 {
-                    index = int.Parse(iSelectedIndex);
+                    index = int.Parse(selectedIndex);
                     DataContext = App.ViewModel.Items[index];
                 }
-                else if (NavigationContext.QueryString.TryGetValue("selectedItem", out iSelectedIndex))
+                else if (NavigationContext.QueryString.TryGetValue("selectedItem", out selectedIndex))
                 {
-                    index = int.Parse(iSelectedIndex);
+                    index = int.Parse(selectedIndex);
                     DataContext = App.ViewModel.Items[index];
                 }
             }
@@ -128,7 +128,7 @@ namespace TripRecorder
             if (iPicCount > 0)
             {
                 int iRndPicIndex = 0;
-                double iAspectRatio = 1;
+                double dAspectRatio = 1;
                 // Seeding from the current millisecond gives a different pick of photos on each
                 // visit. The four draws can repeat the same photo.
                 Random rnd = new Random(System.DateTime.Now.Millisecond);
@@ -139,38 +139,38 @@ namespace TripRecorder
                     // The real index must have a stored "PicAspect" value and a "Pic" file, or the
                     // read throws.
                     iRndPicIndex = GetActualPicIndex(rnd.Next(1, iPicCount + 1));
-                    iAspectRatio = (double)IsolatedStorageSettings.ApplicationSettings["Trip" + GetActualTripIndex(index + 1).ToString() + ".PicAspect" + iRndPicIndex.ToString()];
+                    dAspectRatio = (double)IsolatedStorageSettings.ApplicationSettings["Trip" + GetActualTripIndex(index + 1).ToString() + ".PicAspect" + iRndPicIndex.ToString()];
                     using (IsolatedStorageFileStream imageStream = isoStore.OpenFile("Trip" + GetActualTripIndex(index + 1).ToString() + ".Pic" + iRndPicIndex.ToString(), FileMode.Open, FileAccess.Read))
                     {
                         // The bitmap width is the stored width/height ratio times the target
                         // height. For example, ratio 1.5 at height 150 gives a width of 225.
-                        WriteableBitmap writeableBitmap = new WriteableBitmap((int)(150d * iAspectRatio), 150);
+                        WriteableBitmap writeableBitmap = new WriteableBitmap((int)(150d * dAspectRatio), 150);
                         writeableBitmap.LoadJpeg(imageStream);
                         imgCenter.Source = writeableBitmap;
                     }
 
                     iRndPicIndex = GetActualPicIndex(rnd.Next(1, iPicCount + 1));
-                    iAspectRatio = (double)IsolatedStorageSettings.ApplicationSettings["Trip" + GetActualTripIndex(index + 1).ToString() + ".PicAspect" + iRndPicIndex.ToString()];
+                    dAspectRatio = (double)IsolatedStorageSettings.ApplicationSettings["Trip" + GetActualTripIndex(index + 1).ToString() + ".PicAspect" + iRndPicIndex.ToString()];
                     using (IsolatedStorageFileStream imageStream = isoStore.OpenFile("Trip" + GetActualTripIndex(index + 1).ToString() + ".Pic" + iRndPicIndex.ToString(), FileMode.Open, FileAccess.Read))
                     {
-                        WriteableBitmap writeableBitmap = new WriteableBitmap((int)(100d * iAspectRatio), 100);
+                        WriteableBitmap writeableBitmap = new WriteableBitmap((int)(100d * dAspectRatio), 100);
                         writeableBitmap.LoadJpeg(imageStream);
                         imgLeft.Source = writeableBitmap;
                     }
                     iRndPicIndex = GetActualPicIndex(rnd.Next(1, iPicCount + 1));
-                    iAspectRatio = (double)IsolatedStorageSettings.ApplicationSettings["Trip" + GetActualTripIndex(index + 1).ToString() + ".PicAspect" + iRndPicIndex.ToString()];
+                    dAspectRatio = (double)IsolatedStorageSettings.ApplicationSettings["Trip" + GetActualTripIndex(index + 1).ToString() + ".PicAspect" + iRndPicIndex.ToString()];
                     using (IsolatedStorageFileStream imageStream = isoStore.OpenFile("Trip" + GetActualTripIndex(index + 1).ToString() + ".Pic" + iRndPicIndex.ToString(), FileMode.Open, FileAccess.Read))
                     {
-                        WriteableBitmap writeableBitmap = new WriteableBitmap((int)(100d * iAspectRatio), 100);
+                        WriteableBitmap writeableBitmap = new WriteableBitmap((int)(100d * dAspectRatio), 100);
                         writeableBitmap.LoadJpeg(imageStream);
                         imgRight.Source = writeableBitmap;
                     }
 
                     iRndPicIndex = GetActualPicIndex(rnd.Next(1, iPicCount + 1));
-                    iAspectRatio = (double)IsolatedStorageSettings.ApplicationSettings["Trip" + GetActualTripIndex(index + 1).ToString() + ".PicAspect" + iRndPicIndex.ToString()];
+                    dAspectRatio = (double)IsolatedStorageSettings.ApplicationSettings["Trip" + GetActualTripIndex(index + 1).ToString() + ".PicAspect" + iRndPicIndex.ToString()];
                     using (IsolatedStorageFileStream imageStream = isoStore.OpenFile("Trip" + GetActualTripIndex(index + 1).ToString() + ".Pic" + iRndPicIndex.ToString(), FileMode.Open, FileAccess.Read))
                     {
-                        WriteableBitmap writeableBitmap = new WriteableBitmap((int)(200d * iAspectRatio), 200);
+                        WriteableBitmap writeableBitmap = new WriteableBitmap((int)(200d * dAspectRatio), 200);
                         writeableBitmap.LoadJpeg(imageStream);
                         // This fourth pick overwrites imgRight and also fills the page background
                         // brush.

@@ -32,7 +32,7 @@ namespace TripRecorder
 
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
-            string iSelectedIndex = "";
+            string selectedIndex = "";
 
             ImgBr.ImageSource = new BitmapImage(new Uri("images/Bk.png", UriKind.Relative));
 
@@ -41,7 +41,7 @@ namespace TripRecorder
             // again.
             if ((bool)IsolatedStorageSettings.ApplicationSettings["Navigation Incomplete"])
             {
-                if (NavigationContext.QueryString.TryGetValue("RemoveBackEntry", out iSelectedIndex))
+                if (NavigationContext.QueryString.TryGetValue("RemoveBackEntry", out selectedIndex))
                 {
                     NavigationService.RemoveBackEntry();
                     NavigationService.RemoveBackEntry();

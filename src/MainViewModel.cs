@@ -77,7 +77,7 @@ namespace TripRecorder
                     if (iPicCount > 0)
                     {
                         int iPicNum = 0;
-                        double dPanH = 0.0;
+                        double dAspectRatio = 0.0;
 
                         // Seeding from the millisecond means that trips built within the same
                         // millisecond get the same sequence; the upper bound is exclusive, so the
@@ -89,12 +89,12 @@ namespace TripRecorder
                             // Converts the random virtual photo number to the stored file number
                             // for trip position i.
                             iRealPicIndex = GetActualPicIndex(iPicNum, i);
-                            dPanH = (double)IsolatedStorageSettings.ApplicationSettings["Trip" + GetActualTripIndex(i).ToString() + ".PicAspect" + iRealPicIndex.ToString()];
+                            dAspectRatio = (double)IsolatedStorageSettings.ApplicationSettings["Trip" + GetActualTripIndex(i).ToString() + ".PicAspect" + iRealPicIndex.ToString()];
                             using (IsolatedStorageFileStream fs = isf.OpenFile("Trip" + GetActualTripIndex(i).ToString() + ".Pic" + iRealPicIndex.ToString(), System.IO.FileMode.Open, System.IO.FileAccess.Read))
                             {
                                 // The thumbnail is 100 pixels high and its width follows the
                                 // stored ratio; for example, 1.33 gives 133 by 100.
-                                wb = new WriteableBitmap((int)(100 * dPanH), 100);
+                                wb = new WriteableBitmap((int)(100 * dAspectRatio), 100);
                                 wb.LoadJpeg(fs);
                                 this.Items.Add(new ItemViewModel
                                 {

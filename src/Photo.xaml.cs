@@ -24,7 +24,7 @@ namespace TripRecorder
         /// One-based virtual photo number within the trip, mapped to a stored file number through
         /// the RealPicIndex keys.
         /// </summary>
-        int iValue = 1;
+        int iPicIndex = 1;
         /// <summary>
         /// True until the first visit: only a new page takes the photo from RemoveBackEntry, and a
         /// page that is returned to keeps the photo it shows.
@@ -34,7 +34,7 @@ namespace TripRecorder
         public Photo()
         {
             InitializeComponent();
-            iValue = 1;
+            iPicIndex = 1;
         }
 
         protected override void OnNavigatedTo(System.Windows.Navigation.NavigationEventArgs e)
@@ -58,7 +58,7 @@ namespace TripRecorder
                     string[] sRecord = val.Split(',');
                     index = System.Convert.ToInt16(sRecord[0]);
 
-                    iValue = System.Convert.ToInt16(sRecord[1]);
+                    iPicIndex = System.Convert.ToInt16(sRecord[1]);
 
                 }
                 else if (NavigationContext.QueryString.TryGetValue("selectedItem", out val))
@@ -80,7 +80,7 @@ namespace TripRecorder
                     string[] sRecord = val.Split(',');
                     index = System.Convert.ToInt16(sRecord[0]);
 
-                    iValue = System.Convert.ToInt16(sRecord[1]);
+                    iPicIndex = System.Convert.ToInt16(sRecord[1]);
                 }
                 
                 if (NavigationContext.QueryString.TryGetValue("selectedItem", out val))
@@ -99,7 +99,7 @@ namespace TripRecorder
         private void ApplicationBarIconButton_Click(object sender, EventArgs e)
         {
             // May go to 0; LoadPic wraps it round to the last photo.
-            iValue--;
+            iPicIndex--;
             LoadPic();
         }
 
@@ -108,12 +108,12 @@ namespace TripRecorder
             // Marks the flow so that the page receiving the return can trim the back stack.
             IsolatedStorageSettings.ApplicationSettings["Navigation Incomplete"] = true;
             IsolatedStorageSettings.ApplicationSettings.Save();
-            NavigationService.Navigate(new Uri("/PhotoTag.xaml?selectedItem=" + index.ToString() + "," + iValue.ToString(), UriKind.Relative));
+            NavigationService.Navigate(new Uri("/PhotoTag.xaml?selectedItem=" + index.ToString() + "," + iPicIndex.ToString(), UriKind.Relative));
         }
 
         private void ApplicationBarIconButton_Click_2(object sender, EventArgs e)
         {
-            iValue++;
+            iPicIndex++;
             LoadPic();
         }
 
@@ -128,32 +128,32 @@ namespace TripRecorder
                 if (iPicCount > 0)
                 {
                     // Wraps in both directions: with 5 photos, 6 becomes 1 and 0 becomes 5.
-                    if (iValue > iPicCount)
+                    if (iPicIndex > iPicCount)
                     {
-                        iValue = 1;
+                        iPicIndex = 1;
                     }
 
-                    if (iValue < 1)
+                    if (iPicIndex < 1)
                     {
-                        iValue = iPicCount;
+                        iPicIndex = iPicCount;
                     }
 
                     // Virtual numbers stay contiguous after deletions while the file names keep
                     // their original numbers.
-                    int iActualIndex = GetActualPicIndex(iValue);
+                    int iActualIndex = GetActualPicIndex(iPicIndex);
 
-                    double dPanH = 0.0;
+                    double dAspectRatio = 0.0;
 
                     using (IsolatedStorageFile isf = IsolatedStorageFile.GetUserStoreForApplication())
                     {
 
                         // Stored width/height ratio; the bitmap is always 800 pixels high, so a
                         // ratio of 1.5 gives 1200 by 800.
-                        dPanH = (double)IsolatedStorageSettings.ApplicationSettings["Trip" + GetActualTripIndex(index + 1).ToString() + ".PicAspect" + iActualIndex.ToString()];
+                        dAspectRatio = (double)IsolatedStorageSettings.ApplicationSettings["Trip" + GetActualTripIndex(index + 1).ToString() + ".PicAspect" + iActualIndex.ToString()];
 
                         using (System.IO.IsolatedStorage.IsolatedStorageFileStream fs = isf.OpenFile("Trip" + GetActualTripIndex(index + 1).ToString() + ".Pic" + iActualIndex.ToString(), System.IO.FileMode.Open, System.IO.FileAccess.Read))
                         {
-                            WriteableBitmap wb = new WriteableBitmap((int)(800*dPanH), 800);
+                            WriteableBitmap wb = new WriteableBitmap((int)(800*dAspectRatio), 800);
                             wb.LoadJpeg(fs);
                             PhotoBox.Source = wb;
 
@@ -195,7 +195,7 @@ namespace TripRecorder
                 {
                     // Deleting the file before the index shift below still uses the mapping for
                     // the current photo.
-                    isf.DeleteFile("Trip" + GetActualTripIndex(index + 1).ToString() + ".Pic" + GetActualPicIndex(iValue).ToString());
+                    isf.DeleteFile("Trip" + GetActualTripIndex(index + 1).ToString() + ".Pic" + GetActualPicIndex(iPicIndex).ToString());
                 }
             }
 
@@ -204,7 +204,7 @@ namespace TripRecorder
 
             // Shifts later entries down by one: deleting 2 of 4 makes virtual 2 and 3 point at the
             // old 3 and 4; the last entry stays in place but falls outside the new count.
-            for (int i = iValue; i < iPicCount; i++)
+            for (int i = iPicIndex; i < iPicCount; i++)
             {
                 SetActualPicIndex(i, GetActualPicIndex(i + 1));
             }
@@ -225,7 +225,7 @@ namespace TripRecorder
             {
                 // Steps back to the previous photo; if the first photo was deleted, LoadPic wraps
                 // round to the last.
-                iValue--;
+                iPicIndex--;
                 LoadPic();
             }
         }
@@ -286,13 +286,13 @@ namespace TripRecorder
             {
                 if (e.TotalManipulation.Translation.X < 0)
                 {
-                    iValue--;
+                    iPicIndex--;
                     LoadPic();
                     
                 }
                 else if (e.TotalManipulation.Translation.X > 0)
                 {
-                    iValue++;
+                    iPicIndex++;
                     LoadPic();
                 }
             }
